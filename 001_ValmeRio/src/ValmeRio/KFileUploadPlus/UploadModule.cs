@@ -459,8 +459,8 @@ namespace ValmeRio.KFileUploadPlus
                     this.requestKey = application.Context.Request.QueryString[StringResolver.ResolveString(570565666)] + StringResolver.ResolveString(570565916);
                     this.stateKey = application.Context.Request.QueryString[StringResolver.ResolveString(570565666)] + StringResolver.ResolveString(570565933);
                     this.handlerKey = application.Context.Request.QueryString[StringResolver.ResolveString(570565666)] + StringResolver.ResolveString(570565949);
-                    this.workingPath = AppConstants.am(AppConstants.an(), application.Context.Request);
-                    string source = AppConstants.am(application.Context.Request.QueryString[StringResolver.ResolveString(570565666)]);
+                    this.workingPath = AppConstants.RetTrueRootFilesPathOri(AppConstants.RetDefaultDirNameOfSignalPage(), application.Context.Request);
+                    string source = AppConstants.RetAbsoluteFileName(application.Context.Request.QueryString[StringResolver.ResolveString(570565666)]);
                     string uploadPrefix = this.workingPath + StringResolver.ResolveString(570568643);
                     // The upload id becomes part of a file path, so a resolved path outside the
                     // upload folder is refused before any state is written.

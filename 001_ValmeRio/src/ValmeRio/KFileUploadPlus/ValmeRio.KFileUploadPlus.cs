@@ -488,7 +488,7 @@ internal sealed class PreloadedWorkerRequest : HttpWorkerRequest {
     }
 }
 
-internal sealed class RequestDetails {
+internal sealed partial class RequestDetails {
     // Fields
     private string name;
     private string fileName;
@@ -504,17 +504,35 @@ internal sealed partial class AppConstants {
     }
 
 
-    // Fields
-    public static string[] LookupKeys = new string[] {
-        StringResolver.ResolveString(570567379),
-        StringResolver.ResolveString(570567421),
-        StringResolver.ResolveString(570567298),
-        StringResolver.ResolveString(570567319),
-        StringResolver.ResolveString(570567347),
-        StringResolver.ResolveString(570566982),
-        StringResolver.ResolveString(570566997)
-    };
-    public static LicenseSettings SharedSettings = new LicenseSettings(StringResolver.ResolveString(570567155));
+    // Properties
+    public static string[] LookupKeys {
+        get {
+            return Fields.LookupKeys;
+        }
+    }
+
+    public static LicenseSettings SharedSettings {
+        get {
+            return Fields.SharedSettings;
+        }
+    }
+
+    // Nested Types
+    // The fields are resolved on their first use, not on the first call of any member, so the
+    // members that need no resolved text run without them.
+    private static class Fields {
+        // Fields
+        public static string[] LookupKeys = new string[] {
+            StringResolver.ResolveString(570567379),
+            StringResolver.ResolveString(570567421),
+            StringResolver.ResolveString(570567298),
+            StringResolver.ResolveString(570567319),
+            StringResolver.ResolveString(570567347),
+            StringResolver.ResolveString(570566982),
+            StringResolver.ResolveString(570566997)
+        };
+        public static LicenseSettings SharedSettings = new LicenseSettings(StringResolver.ResolveString(570567155));
+    }
 }
 
 internal sealed partial class EntityBodyStream : Stream {
@@ -1266,7 +1284,7 @@ namespace ValmeRio.KFileUploadPlus {
                 return;
             }
             // A matching path is first mapped to a physical path against the current request.
-            if (AppConstants.ff(FileName)) {
+            if (AppConstants.IsRelativePath(FileName)) {
                 FileName = HttpContext.Current.Request.MapPath(FileName);
             }
             try {
