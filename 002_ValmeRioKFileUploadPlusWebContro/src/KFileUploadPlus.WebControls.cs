@@ -57,8 +57,8 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         private string resourcesDirectoryName;
         private Point location;
         private bool enableDraging;
-        private string callbackResult = StringTable.Get(-383172834);
-        private string skinPath = StringTable.Get(-383173263);
+        private string callbackResult = StringResolver.ResolveString(-383172834);
+        private string skinPath = StringResolver.ResolveString(-383173263);
         private bool showTotalProgressBar = true;
         private bool showTotalProgressData = true;
         private bool showCurrentFileName = true;
@@ -89,7 +89,7 @@ namespace ValmeRio.KFileUploadPlus.WebControls
             {
                 ProgressBar progressBar = null;
                 string[] arguments = eventArgument.Split(new char[] { ',' });
-                string separator = StringTable.Get(-383176227);
+                string separator = StringResolver.ResolveString(-383176227);
 
                 switch (arguments.Length)
                 {
@@ -99,21 +99,21 @@ namespace ValmeRio.KFileUploadPlus.WebControls
                         callbackResult = progressBar.Progress.ToString() + separator;
 
                         //Progress data
-                        string progressData = ResourceHelper.GetString(StringTable.Get(-383176235));
-                        progressData = progressData.Replace(StringTable.Get(-383176259), Math.Round(progressBar.UploadedBytes / 1024d, 2).ToString());
-                        progressData = progressData.Replace(StringTable.Get(-383176316), Math.Round(progressBar.TotalBytes / 1024d, 2).ToString());
-                        progressData = progressData.Replace(StringTable.Get(-383176304), progressBar.Progress.ToString());
-                        progressData = progressData.Replace(StringTable.Get(-383176607), Math.Round(progressBar.TransferRate / 1024d, 2).ToString());
+                        string progressData = ResourceHelper.GetString(StringResolver.ResolveString(-383176235));
+                        progressData = progressData.Replace(StringResolver.ResolveString(-383176259), Math.Round(progressBar.UploadedBytes / 1024d, 2).ToString());
+                        progressData = progressData.Replace(StringResolver.ResolveString(-383176316), Math.Round(progressBar.TotalBytes / 1024d, 2).ToString());
+                        progressData = progressData.Replace(StringResolver.ResolveString(-383176304), progressBar.Progress.ToString());
+                        progressData = progressData.Replace(StringResolver.ResolveString(-383176607), Math.Round(progressBar.TransferRate / 1024d, 2).ToString());
                         callbackResult = callbackResult + progressData + separator;
 
                         //Current file name
-                        string fileCaption = ResourceHelper.GetString(StringTable.Get(-383176625));
-                        fileCaption = fileCaption.Replace(StringTable.Get(-383176621), progressBar.CurrentFileName.ToString());
+                        string fileCaption = ResourceHelper.GetString(StringResolver.ResolveString(-383176625));
+                        fileCaption = fileCaption.Replace(StringResolver.ResolveString(-383176621), progressBar.CurrentFileName.ToString());
                         callbackResult = callbackResult + fileCaption + separator;
 
                         //Timer data
-                        string timeFormat = StringTable.Get(-383176652);
-                        string timeSeparator = StringTable.Get(-383176691);
+                        string timeFormat = StringResolver.ResolveString(-383176652);
+                        string timeSeparator = StringResolver.ResolveString(-383176691);
 
                         int timeLeft = progressBar.TimeLeft;
                         int timeElapsed = progressBar.TotalTimeRequired - progressBar.TimeLeft;
@@ -131,21 +131,21 @@ namespace ValmeRio.KFileUploadPlus.WebControls
                             + ((int)(totalTime % 3600d / 60d)).ToString(timeFormat) + timeSeparator
                             + ((int)(totalTime % 3600d % 60d)).ToString(timeFormat);
 
-                        string timer = ResourceHelper.GetString(StringTable.Get(-383176699));
-                        timer = timer.Replace(StringTable.Get(-383176687), timeElapsedText);
-                        timer = timer.Replace(StringTable.Get(-383176455), timeLeftText);
-                        timer = timer.Replace(StringTable.Get(-383176486), totalTimeText);
+                        string timer = ResourceHelper.GetString(StringResolver.ResolveString(-383176699));
+                        timer = timer.Replace(StringResolver.ResolveString(-383176687), timeElapsedText);
+                        timer = timer.Replace(StringResolver.ResolveString(-383176455), timeLeftText);
+                        timer = timer.Replace(StringResolver.ResolveString(-383176486), totalTimeText);
                         callbackResult = callbackResult + timer + separator;
 
                         //Upload information
                         string info = string.Empty;
-                        if (progressBar.Info.ToString() == StringTable.Get(-383176539))
+                        if (progressBar.Info.ToString() == StringResolver.ResolveString(-383176539))
                         {
-                            info = ResourceHelper.GetString(StringTable.Get(-383176526));
+                            info = ResourceHelper.GetString(StringResolver.ResolveString(-383176526));
                         }
-                        else if (progressBar.Info.ToString() == StringTable.Get(-383176552))
+                        else if (progressBar.Info.ToString() == StringResolver.ResolveString(-383176552))
                         {
-                            info = ResourceHelper.GetString(StringTable.Get(-383172757));
+                            info = ResourceHelper.GetString(StringResolver.ResolveString(-383172757));
                         }
                         callbackResult += info;
                         break;
@@ -153,34 +153,34 @@ namespace ValmeRio.KFileUploadPlus.WebControls
                     case 2:
                     {
                         progressBar = new ProgressBar(arguments[0]);
-                        string cancelCommand = StringTable.Get(-383172752);
+                        string cancelCommand = StringResolver.ResolveString(-383172752);
                         if (arguments[1].ToLower() == cancelCommand)
                         {
                             if (progressBar.IsUploadComplete)
                             {
-                                callbackResult = StringTable.Get(-383172795);
+                                callbackResult = StringResolver.ResolveString(-383172795);
                             }
                             else if (!progressBar.Info.ToString().ToLower().Contains(cancelCommand))
                             {
                                 progressBar.CancelUpload();
-                                callbackResult = StringTable.Get(-383172770) + progressBar.Info.ToString();
+                                callbackResult = StringResolver.ResolveString(-383172770) + progressBar.Info.ToString();
                                 OnUploadCancelled();
                             }
                             else
                             {
-                                callbackResult = StringTable.Get(-383172803);
+                                callbackResult = StringResolver.ResolveString(-383172803);
                             }
                         }
                         break;
                     }
                     default:
-                        callbackResult = StringTable.Get(-383172834);
+                        callbackResult = StringResolver.ResolveString(-383172834);
                         break;
                 }
             }
             catch (SystemException)
             {
-                callbackResult = StringTable.Get(-383172626);
+                callbackResult = StringResolver.ResolveString(-383172626);
             }
         }
 
@@ -198,7 +198,7 @@ namespace ValmeRio.KFileUploadPlus.WebControls
             }
             set
             {
-                this.ViewState["Skin"] = (skinPath = StringTable.Get(-383172660) + value + StringTable.Get(-383172671));
+                this.ViewState["Skin"] = (skinPath = StringResolver.ResolveString(-383172660) + value + StringResolver.ResolveString(-383172671));
             }
         }
 
@@ -206,13 +206,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383172673)] != null)
-                    showTotalProgressBar = (bool)this.ViewState[StringTable.Get(-383172673)];
+                if (this.ViewState[StringResolver.ResolveString(-383172673)] != null)
+                    showTotalProgressBar = (bool)this.ViewState[StringResolver.ResolveString(-383172673)];
                 return showTotalProgressBar;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383172673)] = (showTotalProgressBar = value);
+                this.ViewState[StringResolver.ResolveString(-383172673)] = (showTotalProgressBar = value);
             }
         }
 
@@ -220,13 +220,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383172707)] != null)
-                    showTotalProgressData = (bool)this.ViewState[StringTable.Get(-383172707)];
+                if (this.ViewState[StringResolver.ResolveString(-383172707)] != null)
+                    showTotalProgressData = (bool)this.ViewState[StringResolver.ResolveString(-383172707)];
                 return showTotalProgressData;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383172707)] = (showTotalProgressData = value);
+                this.ViewState[StringResolver.ResolveString(-383172707)] = (showTotalProgressData = value);
             }
         }
 
@@ -234,13 +234,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383172996)] != null)
-                    showCurrentFileName = (bool)this.ViewState[StringTable.Get(-383172996)];
+                if (this.ViewState[StringResolver.ResolveString(-383172996)] != null)
+                    showCurrentFileName = (bool)this.ViewState[StringResolver.ResolveString(-383172996)];
                 return showCurrentFileName;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383172996)] = (showCurrentFileName = value);
+                this.ViewState[StringResolver.ResolveString(-383172996)] = (showCurrentFileName = value);
             }
         }
 
@@ -248,13 +248,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383173055)] != null)
-                    showTimerData = (bool)this.ViewState[StringTable.Get(-383173055)];
+                if (this.ViewState[StringResolver.ResolveString(-383173055)] != null)
+                    showTimerData = (bool)this.ViewState[StringResolver.ResolveString(-383173055)];
                 return showTimerData;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383173055)] = (showTimerData = value);
+                this.ViewState[StringResolver.ResolveString(-383173055)] = (showTimerData = value);
             }
         }
 
@@ -262,13 +262,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383173080)] != null)
-                    showCancelButton = (bool)this.ViewState[StringTable.Get(-383173080)];
+                if (this.ViewState[StringResolver.ResolveString(-383173080)] != null)
+                    showCancelButton = (bool)this.ViewState[StringResolver.ResolveString(-383173080)];
                 return showCancelButton;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383173080)] = (showCancelButton = value);
+                this.ViewState[StringResolver.ResolveString(-383173080)] = (showCancelButton = value);
             }
         }
 
@@ -276,14 +276,14 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383173070)] != null)
-                    location.X = ((Point)this.ViewState[StringTable.Get(-383173070)]).X;
+                if (this.ViewState[StringResolver.ResolveString(-383173070)] != null)
+                    location.X = ((Point)this.ViewState[StringResolver.ResolveString(-383173070)]).X;
                 return location.X;
             }
             set
             {
                 location.X = value;
-                this.ViewState[StringTable.Get(-383173070)] = location;
+                this.ViewState[StringResolver.ResolveString(-383173070)] = location;
             }
         }
 
@@ -291,14 +291,14 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383173070)] != null)
-                    location.Y = ((Point)this.ViewState[StringTable.Get(-383173070)]).Y;
+                if (this.ViewState[StringResolver.ResolveString(-383173070)] != null)
+                    location.Y = ((Point)this.ViewState[StringResolver.ResolveString(-383173070)]).Y;
                 return location.Y;
             }
             set
             {
                 location.Y = value;
-                this.ViewState[StringTable.Get(-383173070)] = location;
+                this.ViewState[StringResolver.ResolveString(-383173070)] = location;
             }
         }
 
@@ -306,13 +306,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383173092)] != null)
-                    enableDraging = (bool)this.ViewState[StringTable.Get(-383173092)];
+                if (this.ViewState[StringResolver.ResolveString(-383173092)] != null)
+                    enableDraging = (bool)this.ViewState[StringResolver.ResolveString(-383173092)];
                 return enableDraging;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383173092)] = (enableDraging = value);
+                this.ViewState[StringResolver.ResolveString(-383173092)] = (enableDraging = value);
             }
         }
 
@@ -320,14 +320,14 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383172885)] != null)
-                    language = (string)this.ViewState[StringTable.Get(-383172885)];
+                if (this.ViewState[StringResolver.ResolveString(-383172885)] != null)
+                    language = (string)this.ViewState[StringResolver.ResolveString(-383172885)];
                 return language;
             }
             set
             {
                 ResourceHelper.LoadResourcesDirectory(value);
-                this.ViewState[StringTable.Get(-383172885)] = (language = value);
+                this.ViewState[StringResolver.ResolveString(-383172885)] = (language = value);
             }
         }
 
@@ -352,13 +352,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         {
             get
             {
-                if (this.ViewState[StringTable.Get(-383172921)] != null)
-                    visible = (bool)this.ViewState[StringTable.Get(-383172921)];
+                if (this.ViewState[StringResolver.ResolveString(-383172921)] != null)
+                    visible = (bool)this.ViewState[StringResolver.ResolveString(-383172921)];
                 return true;
             }
             set
             {
-                this.ViewState[StringTable.Get(-383172921)] = (visible = value);
+                this.ViewState[StringResolver.ResolveString(-383172921)] = (visible = value);
             }
         }
 
@@ -418,69 +418,69 @@ namespace ValmeRio.KFileUploadPlus.WebControls
             //places mouse pointer on the Main Progress Bar Window
             if (EnableDraging == true)
             {
-                writer.Write(ResourceStrings.MoveIcon + StringTable.Get(-383175077));
+                writer.Write(ResourceStrings.MoveIcon + StringResolver.ResolveString(-383175077));
             }
 
             writer.Write(ResourceStrings.ProgressBarContainer);
-            writer.Write(StringTable.Get(-383175124));
-            writer.Write(StringTable.Get(-383175108));
+            writer.Write(StringResolver.ResolveString(-383175124));
+            writer.Write(StringResolver.ResolveString(-383175108));
             if (EnableDraging == true)
             {
-                writer.Write(StringTable.Get(-383174939) + Top.ToString() + StringTable.Get(-383174959) + Left.ToString() + StringTable.Get(-383175008));
+                writer.Write(StringResolver.ResolveString(-383174939) + Top.ToString() + StringResolver.ResolveString(-383174959) + Left.ToString() + StringResolver.ResolveString(-383175008));
             }
 
             string display = string.Empty;
             if (visible == false)
-                display = StringTable.Get(-383175337);
+                display = StringResolver.ResolveString(-383175337);
 
-            writer.Write(StringTable.Get(-383175376) + display + StringTable.Get(-383175191));
-            writer.Write(StringTable.Get(-383175204));
-            writer.Write(StringTable.Get(-383175573));
+            writer.Write(StringResolver.ResolveString(-383175376) + display + StringResolver.ResolveString(-383175191));
+            writer.Write(StringResolver.ResolveString(-383175204));
+            writer.Write(StringResolver.ResolveString(-383175573));
 
             /* Show/Hide the controls according to the value of the following Properties */
 
             //It renders TotalProgressBar
             if (ShowTotalProgressBar == true)
             {
-                writer.Write(StringTable.Get(-383175447));
+                writer.Write(StringResolver.ResolveString(-383175447));
             }
 
             //It renders TotalProgresssizeData
             if (ShowTotalProgressData == true)
             {
-                writer.Write(StringTable.Get(-383175836));
+                writer.Write(StringResolver.ResolveString(-383175836));
             }
             
             //It renders CurrentFileName
             if (ShowCurrentFileName == true) 
             {
-                writer.Write(StringTable.Get(-383175934));
+                writer.Write(StringResolver.ResolveString(-383175934));
             }
 
             //It renders Timer
             if (ShowTimerData == true)
             {
-                writer.Write(StringTable.Get(-383175750));
+                writer.Write(StringResolver.ResolveString(-383175750));
             }
 
             //It renders Separator
             if (showSeparator == true)
-            { writer.Write(StringTable.Get(-383176101)); }
+            { writer.Write(StringResolver.ResolveString(-383176101)); }
 
             //It renders PB_CancelButton
             if (ShowCancelButton == true) 
             {
-                writer.Write(StringTable.Get(-383176009));
+                writer.Write(StringResolver.ResolveString(-383176009));
             }
 
             //It renders the last part
-            writer.Write(StringTable.Get(-383176199));
+            writer.Write(StringResolver.ResolveString(-383176199));
 
-            writer.Write(StringTable.Get(-383176248));
+            writer.Write(StringResolver.ResolveString(-383176248));
 
             if (EnableDraging == true)
             {
-                writer.Write(StringTable.Get(-383176248));
+                writer.Write(StringResolver.ResolveString(-383176248));
             }
         }
 
@@ -496,13 +496,13 @@ namespace ValmeRio.KFileUploadPlus.WebControls
 
         private void CheckResourcesDirectory()
         {
-            string separator = StringTable.Get(-383172952);
-            string languageFile = AppDomain.CurrentDomain.BaseDirectory.ToString().Replace(StringTable.Get(-383172912), separator)
+            string separator = StringResolver.ResolveString(-383172952);
+            string languageFile = AppDomain.CurrentDomain.BaseDirectory.ToString().Replace(StringResolver.ResolveString(-383172912), separator)
                 + separator + ResourceHelper.GetResourcesDirectoryName()
-                + separator + Language + StringTable.Get(-383172960);
+                + separator + Language + StringResolver.ResolveString(-383172960);
 
             if (!File.Exists(languageFile))
-                throw new Exception(StringTable.Get(-383172962));
+                throw new Exception(StringResolver.ResolveString(-383172962));
         }
 
         #endregion
