@@ -20,6 +20,20 @@ public class UploadReportTests
         Assert.Contains("<td>second.bin</td>", html);
         Assert.Equal(3, html.Split(new[] { "<tr>" }, StringSplitOptions.None).Length - 1);
     }
+
+    [Fact]
+    public void FindReportReturnsTheReportOfTheGivenInput()
+    {
+        KUploadReportCollection reports = new KUploadReportCollection();
+        KUploadReport first = new KUploadReport();
+        first.SetInputName("File1");
+        KUploadReport second = new KUploadReport();
+        second.SetInputName("File2");
+        reports.Add(first);
+        reports.Add(second);
+
+        Assert.Same(second, reports.FindReport("File2"));
+    }
 }
 
 public class UploadedFileTests : IDisposable

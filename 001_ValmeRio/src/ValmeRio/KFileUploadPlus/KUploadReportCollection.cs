@@ -14,7 +14,10 @@ namespace ValmeRio.KFileUploadPlus
         {
             foreach (KUploadReport rep in this)
             {
-                return rep;
+                if (rep.GetInputName() == guid)
+                {
+                    return rep;
+                }
             }
             throw new Exception();
         }

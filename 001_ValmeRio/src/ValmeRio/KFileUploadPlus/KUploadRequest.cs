@@ -85,6 +85,7 @@ namespace ValmeRio.KFileUploadPlus
                         // here we start to udpate the stucture
                         Array.Copy(_reqBytes, start, _reqBytes, 0, _bytesRead - start);
                         int iii = _bytesRead - start;
+                        Array.Clear(_reqBytes, iii, _chunkLength - iii);
                         _bytesRead = _request.Read(_reqBytes, iii, _chunkLength - iii);
 
                         _bytesRead = _bytesRead + iii;
@@ -360,6 +361,7 @@ namespace ValmeRio.KFileUploadPlus
         private int _IndexOf(byte[] buffer, byte[] searchValue, int startIndex, int length)
         {
             int foundIndex = 0;
+            bool bounded = length != 0;
             if (length == 0)
                 length = buffer.Length;
 
@@ -368,7 +370,7 @@ namespace ValmeRio.KFileUploadPlus
                 i = -1;
             if (i != -1)
             {
-                while ((i + foundIndex) < length)
+                while ((i + foundIndex) < buffer.Length)
                 {
                     if (buffer[i + foundIndex] == searchValue[foundIndex])
                     {
@@ -384,6 +386,10 @@ namespace ValmeRio.KFileUploadPlus
                         foundIndex = 0;
                     }
                 }
+                // a bounded search takes only a whole match that starts within its length; an unbounded one
+                // also returns a match cut off by the buffer's end, which _StreamBody carries over to the next read
+                if (bounded && (i > startIndex + length || foundIndex < searchValue.Length))
+                    i = -1;
             }
             return i;
         }
@@ -513,7 +519,7 @@ namespace ValmeRio.KFileUploadPlus
                                 fileLength = fileLength + _bytesRead;
                                 _startIndex = 0;
                                 _trueStartIndex = 0;
-                                _reqBytes.Initialize();
+                                Array.Clear(_reqBytes, 0, _reqBytes.Length);
 
                                 //count the file length he-re.
                                 _bytesRead = _request.Read(_reqBytes, 0, _chunkLength);
@@ -526,7 +532,7 @@ namespace ValmeRio.KFileUploadPlus
 
                                 _startIndex = 0;
                                 _trueStartIndex = 0;
-                                _reqBytes.Initialize();
+                                Array.Clear(_reqBytes, 0, _reqBytes.Length);
                                 _bytesRead = _request.Read(_reqBytes, 0, _chunkLength);
                             }
                         }
@@ -539,7 +545,7 @@ namespace ValmeRio.KFileUploadPlus
                                 _stream.Flush();
 
                                 _startIndex = 0;
-                                _reqBytes.Initialize();
+                                Array.Clear(_reqBytes, 0, _reqBytes.Length);
 
                                 _bytesRead = _request.Read(_reqBytes, 0, _chunkLength);
                             }
@@ -551,7 +557,7 @@ namespace ValmeRio.KFileUploadPlus
 
                                 _startIndex = 0;
                                 _trueStartIndex = 0;
-                                _reqBytes.Initialize();
+                                Array.Clear(_reqBytes, 0, _reqBytes.Length);
 
                                 _bytesRead = _request.Read(_reqBytes, _startIndex, _bytesRead - _startIndex);
                             }
@@ -576,7 +582,7 @@ namespace ValmeRio.KFileUploadPlus
                             if (_encoding.GetString(_chk) == StringResolver.ResolveString(570568486))
                             {
                                 endindex = endindex - 2;
-                                fileLength = fileLength + endindex;                                
+                                fileLength = fileLength + (endindex - _trueStartIndex);
 
                                 _stream.Write(_reqBytes, _trueStartIndex, (int)endindex - (int)_trueStartIndex);
                                 _stream.Flush();
@@ -586,7 +592,8 @@ namespace ValmeRio.KFileUploadPlus
                                 Array.Copy(_reqBytes, endindex, _reqBytes, 0, (int)_bytesRead - (int)endindex);
 
                                 _encoding.GetString(_reqBytes);
-                                _startIndex = _startIndex + ((int)_bytesRead - (int)endindex);
+                                _startIndex = (int)_bytesRead - (int)endindex;
+                                Array.Clear(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
                                 _bytesRead = (int)_request.Read(_reqBytes, (int)_startIndex, (int)_chunkLength - (int)_startIndex);
 
@@ -598,7 +605,7 @@ namespace ValmeRio.KFileUploadPlus
                             }
                             else
                             {
-                                fileLength = fileLength + endindex;
+                                fileLength = fileLength + (endindex - _trueStartIndex);
 
                                 _stream.Write(_reqBytes, _trueStartIndex, (int)endindex - (int)_trueStartIndex);
                                 _stream.Flush();
@@ -608,6 +615,7 @@ namespace ValmeRio.KFileUploadPlus
                                 Array.Copy(_reqBytes, endindex, _reqBytes, 0, _bytesRead - endindex);
                                 _encoding.GetString(_reqBytes);
                                 _startIndex = _bytesRead - (int)endindex; 
+                                Array.Clear(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
                                 _bytesRead = (int)_request.Read(_reqBytes, (int)_startIndex, (int)_chunkLength - (int)_startIndex);
 
@@ -644,7 +652,7 @@ namespace ValmeRio.KFileUploadPlus
 
                 Array.Copy(_reqBytes, endindex, _resBytes, 0, tpLen);
 
-                _reqBytes.Initialize();
+                Array.Clear(_reqBytes, 0, _reqBytes.Length);
 
                 Array.Copy(_resBytes, _reqBytes, tpLen);
                 _encoding.GetString(_reqBytes);

@@ -156,7 +156,7 @@ namespace ValmeRio.KFileUploadPlus
         { 
             get
             {
-                if(fileTransferRatePerSec != 0)
+                if(TransferRate != 0)
                 {
                 maxTime = (int)(TotalBytes / TransferRate);
                 }
@@ -216,7 +216,7 @@ namespace ValmeRio.KFileUploadPlus
 
                 TimeSpan ts = oTime - DateTime.Now;
 
-                if (ts.Seconds < 0)
+                if (ts.TotalSeconds < 0)
                 {
                     return TotalTimeRequired;
                 }

@@ -49,11 +49,11 @@ namespace ValmeRio.KFileUploadPlus
             this.stateLock.AcquireWriterLock(0x3e8);
             try
             {
-                // The key is removed and then set again, so a null still ends up stored under the
-                // key rather than leaving it absent.
+                // A null removes the key, so no entry is left behind.
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.totalLengthKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.totalLengthKey] = value;
             }
@@ -211,6 +211,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.uploadedBytesKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.uploadedBytesKey] = value;
             }
@@ -228,6 +229,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.isActiveKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.isActiveKey] = value;
             }
@@ -245,6 +247,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.bufferSizeKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.bufferSizeKey] = value;
             }
@@ -262,6 +265,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.startTimeKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.startTimeKey] = value;
             }
@@ -279,6 +283,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.progressKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.progressKey] = value;
             }
@@ -296,6 +301,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.requestKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.requestKey] = value;
             }
@@ -313,6 +319,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.handlerKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.handlerKey] = value;
             }
@@ -330,6 +337,7 @@ namespace ValmeRio.KFileUploadPlus
                 if (value == null)
                 {
                     HttpContext.Current.Application.Remove(this.stateKey);
+                    return;
                 }
                 HttpContext.Current.Application[this.stateKey] = value;
             }
@@ -412,9 +420,9 @@ namespace ValmeRio.KFileUploadPlus
 
         private bool ShouldResetState()
         {
-            // Always false, so the reset branches in OnEndRequest and OnError never run and
-            // per-upload entries stay in Application state.
-            return false;
+            // True while the upload this instance tracks still has its entries in Application
+            // state, so they are removed once, when its request ends or fails.
+            return (this.handlerKey != null) && (HttpContext.Current.Application[this.handlerKey] == this);
         }
 
         public void Init(HttpApplication app)
@@ -476,7 +484,7 @@ namespace ValmeRio.KFileUploadPlus
                     }
                     this.SetTotalLength(application.Context.Request.ContentLength);
                     this.SetHandler(this);
-                    this.SetBufferSize(0x800);
+                    this.SetBufferSize(this.GetConfiguredBufferSize());
                     // State moves Start, then Transfering or InvalidLicense, then Canceled or
                     // Completed; pollers may see any of these in order.
                     this.SetState(UploadState.Start);
@@ -495,7 +503,9 @@ namespace ValmeRio.KFileUploadPlus
                     if (((UploadState) this.GetCurrentState()) == UploadState.Canceled)
                     {
                         this.SetIsActive(true);
-                        application.Context.Server.Transfer(application.Context.Request.UrlReferrer.AbsoluteUri);
+                        // The user is sent back to the page the upload came from, or to the site's root
+                        // when the browser sent no referrer.
+                        application.Context.Response.Redirect((application.Context.Request.UrlReferrer != null) ? application.Context.Request.UrlReferrer.AbsoluteUri : application.Context.Request.ApplicationPath);
                     }
                     else
                     {
@@ -528,6 +538,11 @@ namespace ValmeRio.KFileUploadPlus
                 this.SetUploadedBytes(null);
                 this.SetBufferSize(null);
                 this.SetStartTime(null);
+                this.SetIsActive(null);
+                this.SetProgress(null);
+                this.SetRequest(null);
+                this.SetState(null);
+                this.SetHandler(null);
             }
         }
 
@@ -542,6 +557,11 @@ namespace ValmeRio.KFileUploadPlus
                 this.SetUploadedBytes(null);
                 this.SetBufferSize(null);
                 this.SetStartTime(null);
+                this.SetIsActive(null);
+                this.SetProgress(null);
+                this.SetRequest(null);
+                this.SetState(null);
+                this.SetHandler(null);
             }
         }
 

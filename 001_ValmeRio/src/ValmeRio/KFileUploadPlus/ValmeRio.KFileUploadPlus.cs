@@ -1245,13 +1245,13 @@ namespace ValmeRio.KFileUploadPlus {
         }
 
         /// <summary>
-        /// Each read opens a new stream on the temporary file; the caller must close it, and the
-        /// file must exist.
+        /// Each read opens a new read-only stream on the temporary file; the caller must close it,
+        /// and the file must exist.
         /// </summary>
         public Stream InputStream {
             get {
                 try {
-                    this.inputStream = new FileStream(this.TempFileName, FileMode.Open);
+                    this.inputStream = new FileStream(this.TempFileName, FileMode.Open, FileAccess.Read);
                 } catch (Exception error) {
                     this.inputStream = null;
                     throw error;
