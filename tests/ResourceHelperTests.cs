@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 public class ResourceHelperTests : IDisposable
@@ -33,5 +34,35 @@ public class ResourceHelperTests : IDisposable
 
         ResourceHelper.LoadResourcesDirectory("xx-absent", "xx-two");
         Assert.Equal("Salut", ResourceHelper.GetString("greeting"));
+    }
+
+    [Fact]
+    public void ReadersSeeAWholeLanguageWhileAnotherIsLoaded()
+    {
+        WriteLanguage("xx-one", "Hello");
+        WriteLanguage("xx-two", "Salut");
+        ResourceHelper.LoadResourcesDirectory("xx-one");
+        bool loading = true;
+        Exception failure = null;
+        Thread reader = new Thread(() =>
+        {
+            try
+            {
+                while (Volatile.Read(ref loading))
+                    Assert.NotNull(ResourceHelper.GetString("greeting"));
+            }
+            catch (Exception error)
+            {
+                failure = error;
+            }
+        });
+        reader.Start();
+
+        for (int i = 0; i < 200 && failure == null; i++)
+            ResourceHelper.LoadResourcesDirectory(i % 2 == 0 ? "xx-two" : "xx-one");
+        loading = false;
+        reader.Join();
+
+        Assert.Null(failure);
     }
 }

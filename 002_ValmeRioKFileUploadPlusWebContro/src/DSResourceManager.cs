@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Xml;
 namespace ValmeRio.KFileUploadPlus.WebControls
 {
@@ -10,6 +11,9 @@ namespace ValmeRio.KFileUploadPlus.WebControls
         static Hashtable    ms_oResourceTable                   ;
         static string       ms_sLanguage                                ;
       
+        // Reload and getString take the class's lock in turn, so a reader never meets the table
+        // while it is reset or filled, and two reloads never fill the same table.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool Reload( string sLanguage , string sXMLFileName  )
         {
             bool Result = false;
@@ -75,6 +79,7 @@ namespace ValmeRio.KFileUploadPlus.WebControls
             return Reload(sLanguage, "KFileUploadPlusProgressBar");
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string   getString ( string sID )
         {
             // An unknown id returns null.
