@@ -10,8 +10,8 @@ run="$here/.run"
 export MONO_IOMAP=all
 
 mkdir -p "$here/bin" "$run"
-cp "$root/001_ValmeRio/src/bin/Debug/net48/ValmeRio.KFileUploadPlus.dll" \
-   "$root/002_ValmeRioKFileUploadPlusWebContro/src/bin/Debug/net48/ValmeRio.KFileUploadPlus.WebControls.dll" "$here/bin/"
+cp "$root/src/ValmeRio.KFileUploadPlus/bin/Debug/net48/ValmeRio.KFileUploadPlus.dll" \
+   "$root/src/ValmeRio.KFileUploadPlus.WebControls/bin/Debug/net48/ValmeRio.KFileUploadPlus.WebControls.dll" "$here/bin/"
 
 cat > "$here/licence.config" <<CONFIG
 <KUploadPlus.Properties.Settings>
