@@ -73,7 +73,7 @@ internal sealed partial class AppConstants {
     /// <summary>
     /// Traces a stage of the module, with the upload folder it works in.
     /// </summary>
-    internal static void am(string message, string workingPath) {
+    internal static void TraceStage(string message, string workingPath) {
         Trace.WriteLine(message, workingPath);
     }
 

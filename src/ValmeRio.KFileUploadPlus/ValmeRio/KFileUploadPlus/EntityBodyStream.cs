@@ -5,7 +5,7 @@ internal sealed partial class EntityBodyStream {
     /// Copies the next bytes of the preloaded body; while it is being read, the position counts
     /// only preloaded bytes, so it is the offset of the next one.
     /// </summary>
-    private int at(byte[] buffer, int offset, int count) {
+    private int ReadPreloaded(byte[] buffer, int offset, int count) {
         int available = checked(this.preloadedBody.Length - (int)this.position);
         if (available > count) {
             available = count;
@@ -20,7 +20,7 @@ internal sealed partial class EntityBodyStream {
     /// <summary>
     /// Reads from the connection until count bytes have come or the connection has no more.
     /// </summary>
-    private int au(byte[] buffer, int offset, int count) {
+    private int ReadFromConnection(byte[] buffer, int offset, int count) {
         int total = 0;
         while (total < count) {
             int read = this.innerRequest.ReadEntityBody(buffer, checked(offset + total), checked(count - total));

@@ -414,7 +414,7 @@ namespace ValmeRio.KFileUploadPlus
                 HttpContext.Current.Application[StringResolver.ResolveString(570566083)] = 0x800;
                 HttpContext.Current.Application[StringResolver.ResolveString(570566122)] = 0x1fffffL;
             }
-            AppConstants.am(StringResolver.ResolveString(570566059), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570566059), this.workingPath);
             return null;
         }
 
@@ -427,7 +427,7 @@ namespace ValmeRio.KFileUploadPlus
 
         public void Init(HttpApplication app)
         {
-            AppConstants.am(StringResolver.ResolveString(570566072), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570566072), this.workingPath);
             // Reading the section is what triggers Create; the result is discarded.
             ConfigurationManager.GetSection(StringResolver.ResolveString(570565710));
             app.BeginRequest += new EventHandler(this.OnBeginRequest);
@@ -437,7 +437,7 @@ namespace ValmeRio.KFileUploadPlus
 
         private void OnBeginRequest(object sender, EventArgs args)
         {
-            AppConstants.am(StringResolver.ResolveString(570565739), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570565739), this.workingPath);
             HttpApplication application = sender as HttpApplication;
             HttpWorkerRequest workerRequest = this.GetWorkerRequest(application.Context);
             this.stateLock = new ReaderWriterLock();
@@ -528,7 +528,7 @@ namespace ValmeRio.KFileUploadPlus
 
         private void OnEndRequest(object sender, EventArgs args)
         {
-            AppConstants.am(StringResolver.ResolveString(570565859), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570565859), this.workingPath);
             HttpApplication application = sender as HttpApplication;
             // The array is read but not used.
             string[] strArray = (string[]) application.Application[StringResolver.ResolveString(570565772)];
@@ -548,7 +548,7 @@ namespace ValmeRio.KFileUploadPlus
 
         private void OnError(object sender, EventArgs args)
         {
-            AppConstants.am(StringResolver.ResolveString(570565790), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570565790), this.workingPath);
             HttpApplication application = sender as HttpApplication;
             string[] strArray = (string[]) application.Application[StringResolver.ResolveString(570565772)];
             if (this.ShouldResetState())
@@ -588,7 +588,7 @@ namespace ValmeRio.KFileUploadPlus
 
         private HttpWorkerRequest GetWorkerRequest(HttpContext context)
         {
-            AppConstants.am(StringResolver.ResolveString(570565794), this.workingPath);
+            AppConstants.TraceStage(StringResolver.ResolveString(570565794), this.workingPath);
             IServiceProvider current = HttpContext.Current;
             return (HttpWorkerRequest) current.GetService(typeof(HttpWorkerRequest));
         }

@@ -553,17 +553,17 @@ internal sealed partial class EntityBodyStream : Stream {
     public override int Read(byte[] buffer, int offset, int count) {
         int bytesRead = 0;
         if (this.readPreloaded) {
-            bytesRead = this.at(buffer, offset, count);
+            bytesRead = this.ReadPreloaded(buffer, offset, count);
             // A short read from the preloaded part means it is used up; the remainder of this call
             // is filled from the connection, and later calls read only from the connection.
             if (bytesRead < count) {
                 if (this.innerRequest.IsClientConnected() && !this.innerRequest.IsEntireEntityBodyIsPreloaded()) {
-                    bytesRead = checked(bytesRead + this.au(buffer, offset + bytesRead, count - bytesRead));
+                    bytesRead = checked(bytesRead + this.ReadFromConnection(buffer, offset + bytesRead, count - bytesRead));
                 }
                 this.readPreloaded = false;
             }
         } else if (this.innerRequest.IsClientConnected() && !this.innerRequest.IsEntireEntityBodyIsPreloaded()) {
-            bytesRead = this.au(buffer, offset, count);
+            bytesRead = this.ReadFromConnection(buffer, offset, count);
         }
         this.position = checked(this.position + bytesRead);
         // A read that yields no bytes throws instead of returning 0, so callers must stop at
