@@ -6,47 +6,47 @@ internal static partial class ChecksumCalculator {
         // Methods
 
         /// <summary>
-        /// The stored checksum: the high half in bs, the low half in br.
+        /// The stored checksum: the high half in high, the low half in low.
         /// </summary>
-        internal long bt() {
-            return (((long)this.bs) << 32) | (uint)this.br;
+        internal long GetChecksum() {
+            return (((long)this.high) << 32) | (uint)this.low;
         }
 
-        internal void bt(long value) {
-            this.br = (int)value;
-            this.bs = (int)(value >> 32);
+        internal void SetChecksum(long value) {
+            this.low = (int)value;
+            this.high = (int)(value >> 32);
         }
     }
 
     private sealed partial class ModuleAnchor {
         // Methods
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal static int bx() {
+        internal static int GetModuleToken() {
             return typeof(ModuleAnchor).Module.MetadataToken;
         }
     }
 
     private sealed partial class SeedProvider {
         // Methods
-        internal static int cc() {
+        internal static int GetTypeToken() {
             return GetToken(typeof(SeedProvider));
         }
     }
 
     /// <summary>
-    /// Combines two values: bu by exclusive or, bv by addition, bw by multiplication.
+    /// Combines two values by exclusive or, addition or multiplication.
     /// </summary>
-    private static class n {
+    private static class Arithmetic {
         // Methods
-        internal static int bu(int first, int second) {
+        internal static int Xor(int first, int second) {
             return first ^ second;
         }
 
-        internal static int bv(int first, int second) {
+        internal static int Add(int first, int second) {
             return unchecked(first + second);
         }
 
-        internal static int bw(int first, int second) {
+        internal static int Multiply(int first, int second) {
             return unchecked(first * second);
         }
     }

@@ -1078,7 +1078,7 @@ internal static partial class ChecksumCalculator {
         ChecksumState stateLock;
         Monitor.Enter(stateLock = state);
         try {
-            checksum = state.bt();
+            checksum = state.GetChecksum();
             if (checksum == 0L) {
                 Assembly assembly = Assembly.GetExecutingAssembly();
                 List<byte> bytes = new List<byte>();
@@ -1097,7 +1097,7 @@ internal static partial class ChecksumCalculator {
                 }
                 bytes.AddRange(Encoding.Unicode.GetBytes(name.Name));
                 int typeToken = GetToken(typeof(ChecksumCalculator));
-                int moduleValue = ModuleAnchor.bx();
+                int moduleValue = ModuleAnchor.GetModuleToken();
                 // The type token and the module value are interleaved one byte at a time in this
                 // fixed order; changing the order changes the checksum.
                 bytes.Add((byte)(typeToken >> 24));
@@ -1123,7 +1123,7 @@ internal static partial class ChecksumCalculator {
                 hash += hash << 30;
                 checksum = (long)hash;
                 checksum ^= -7417331041095209846L;
-                state.bt(checksum);
+                state.SetChecksum(checksum);
             }
             result = checksum;
         } finally {
@@ -1167,12 +1167,12 @@ internal static partial class ChecksumCalculator {
     // Nested Types
     private sealed partial class ChecksumState {
         // Fields
-        private int br;
-        private int bs;
+        private int low;
+        private int high;
 
         // Methods
         internal ChecksumState() {
-            this.bt(0L);
+            this.SetChecksum(0L);
         }
     }
 
@@ -1198,7 +1198,7 @@ internal static partial class ChecksumCalculator {
             if (((object)Assembly.GetCallingAssembly() != (object)typeof(ChecksumCalculator.IntegrityProbe).Assembly) || !ChecksumCalculator.IsTrustedCaller()) {
                 return 1106695601;
             }
-            return ChecksumCalculator.n.bu(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.IntegrityProbe)), ChecksumCalculator.n.bw(ChecksumCalculator.n.bv(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.SeedProvider)), ChecksumCalculator.GetToken(typeof(ChecksumCalculator.ModuleAnchor))), ChecksumCalculator.n.bw(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.TypeAnchor)) ^ unchecked(-~~-(-~~-~-~223987645)), ChecksumCalculator.SeedProvider.cc())));
+            return ChecksumCalculator.Arithmetic.Xor(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.IntegrityProbe)), ChecksumCalculator.Arithmetic.Multiply(ChecksumCalculator.Arithmetic.Add(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.SeedProvider)), ChecksumCalculator.GetToken(typeof(ChecksumCalculator.ModuleAnchor))), ChecksumCalculator.Arithmetic.Multiply(ChecksumCalculator.GetToken(typeof(ChecksumCalculator.TypeAnchor)) ^ unchecked(-~~-(-~~-~-~223987645)), ChecksumCalculator.SeedProvider.GetTypeToken())));
         }
     }
 }
