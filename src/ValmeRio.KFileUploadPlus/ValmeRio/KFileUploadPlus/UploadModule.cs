@@ -619,9 +619,9 @@ namespace ValmeRio.KFileUploadPlus
                     baseType.GetField(StringResolver.ResolveString(570565424), flags).SetValue(workerRequest, body);
                     baseType.GetField(StringResolver.ResolveString(570565592), flags).SetValue(workerRequest, true);
                     string[] strArray = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
-                    // Index 11 of the known-header array is overwritten with the new length so the
-                    // header agrees with the replaced body.
-                    strArray[11] = body.Length.ToString();
+                    // The Content-Length entry of the known-header array is overwritten with the new
+                    // length so the header agrees with the replaced body.
+                    strArray[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
                 }
                 else if (fullName == StringResolver.ResolveString(570565604))
                 {
@@ -635,7 +635,7 @@ namespace ValmeRio.KFileUploadPlus
                     baseType.GetField(StringResolver.ResolveString(570565424), flags).SetValue(workerRequest, body);
                     baseType.GetField(StringResolver.ResolveString(570565148), flags).SetValue(workerRequest, body.Length);
                     string[] strArray2 = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
-                    strArray2[11] = body.Length.ToString();
+                    strArray2[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
                 }
             }
         }

@@ -164,9 +164,9 @@ internal sealed class PreloadedWorkerRequest : HttpWorkerRequest {
     }
 
     public override string GetKnownRequestHeader(int index) {
-        // Header index 11 is answered from the in-memory body, so the reported length always
-        // matches the bytes this wrapper hands out.
-        if (index == 11) {
+        // The Content-Length header is answered from the in-memory body, so the reported length
+        // always matches the bytes this wrapper hands out.
+        if (index == HeaderContentLength) {
             if (this.entityBody == null) {
                 return null;
             }
@@ -617,9 +617,9 @@ internal sealed partial class EntityBodyStream : Stream {
 
     public override long Length {
         get {
-            // Length comes from header index 11 and throws if that header is missing or not a
-            // number.
-            return long.Parse(this.innerRequest.GetKnownRequestHeader(11));
+            // Length comes from the Content-Length header and throws if that header is missing or
+            // not a number.
+            return long.Parse(this.innerRequest.GetKnownRequestHeader(HttpWorkerRequest.HeaderContentLength));
         }
     }
 
