@@ -374,12 +374,12 @@ namespace ValmeRio.KFileUploadPlus
         {
             // 0x1fffff is 2097151; OnBeginRequest compares it against the content length divided
             // by 1024, so in kilobytes it is about 2 GB.
-            long num = 0x1fffffL;
+            long maxFileSize = 0x1fffffL;
             if (HttpContext.Current.Application[StringResolver.ResolveString(570566122)] != null)
             {
-                num = (long) HttpContext.Current.Application[StringResolver.ResolveString(570566122)];
+                maxFileSize = (long) HttpContext.Current.Application[StringResolver.ResolveString(570566122)];
             }
-            return num;
+            return maxFileSize;
         }
 
         /// <summary>
@@ -611,31 +611,31 @@ namespace ValmeRio.KFileUploadPlus
             if (baseType != null)
             {
                 string fullName = baseType.FullName;
-                Type type2 = application.Context.Request.GetType();
+                Type requestType = application.Context.Request.GetType();
                 if (fullName == StringResolver.ResolveString(570565456))
                 {
                     baseType.GetField(StringResolver.ResolveString(570565388), flags).SetValue(workerRequest, body.Length);
                     baseType.GetField(StringResolver.ResolveString(570565398), flags).SetValue(workerRequest, body.Length);
                     baseType.GetField(StringResolver.ResolveString(570565424), flags).SetValue(workerRequest, body);
                     baseType.GetField(StringResolver.ResolveString(570565592), flags).SetValue(workerRequest, true);
-                    string[] strArray = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
+                    string[] knownHeaders = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
                     // The Content-Length entry of the known-header array is overwritten with the new
                     // length so the header agrees with the replaced body.
-                    strArray[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
+                    knownHeaders[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
                 }
                 else if (fullName == StringResolver.ResolveString(570565604))
                 {
                     // For this type the request's worker is swapped for a wrapper that serves the
                     // buffered body instead of changing fields.
-                    type2.GetField(StringResolver.ResolveString(570565245), flags).SetValue(application.Context.Request, new PreloadedWorkerRequest(workerRequest, body));
+                    requestType.GetField(StringResolver.ResolveString(570565245), flags).SetValue(application.Context.Request, new PreloadedWorkerRequest(workerRequest, body));
                 }
                 else if ((fullName == StringResolver.ResolveString(570565535)) || (fullName == StringResolver.ResolveString(570565196)))
                 {
                     baseType.GetField(StringResolver.ResolveString(570565239), flags).SetValue(workerRequest, body.Length);
                     baseType.GetField(StringResolver.ResolveString(570565424), flags).SetValue(workerRequest, body);
                     baseType.GetField(StringResolver.ResolveString(570565148), flags).SetValue(workerRequest, body.Length);
-                    string[] strArray2 = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
-                    strArray2[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
+                    string[] knownHeaders = (string[]) baseType.GetField(StringResolver.ResolveString(570565202), flags).GetValue(workerRequest);
+                    knownHeaders[HttpWorkerRequest.HeaderContentLength] = body.Length.ToString();
                 }
             }
         }
