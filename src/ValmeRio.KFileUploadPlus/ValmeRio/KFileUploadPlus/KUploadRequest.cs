@@ -62,7 +62,7 @@ namespace ValmeRio.KFileUploadPlus
                 int start = 00; //byte index for boundary marker
 
                 //get the boundary length and store it , becuase calling function repeatedly is time consuming.
-                 long blength = _GetLen(start, StringResolver.ResolveString(570568544));
+                 long blength = _IndexOf(start, StringResolver.ResolveString(570568544));
 
 
                 _boundary = new byte[blength];
@@ -92,17 +92,17 @@ namespace ValmeRio.KFileUploadPlus
                         start = 0;
                     }
 
-                    _boundindex = _GetLen(start, StringResolver.ResolveString(570568568)); // here we start off , saving the index , i.e acting as middle                    
-                    _startIndex = _GetLen(_boundindex, StringResolver.ResolveString(570568450)) + 6; //this returns index for the first \r at a last portion
+                    _boundindex = _IndexOf(start, StringResolver.ResolveString(570568568)); // here we start off , saving the index , i.e acting as middle                    
+                    _startIndex = _IndexOf(_boundindex, StringResolver.ResolveString(570568450)) + 6; //this returns index for the first \r at a last portion
                     // then we add 6 to go beyond \n; in the enctype string length ; so now we have index (startindex)
                     //memory restricted to     _startIndex <-> _bytesRead                   
-                    _endIndex = _GetLen(_startIndex, StringResolver.ResolveString(570568478));
+                    _endIndex = _IndexOf(_startIndex, StringResolver.ResolveString(570568478));
 
                     kFile.SetGUID(_encoding.GetString(_GetChunkedBytes(_startIndex, _endIndex - _startIndex)));
 
                     index = -1; // seting it to base value
 
-                    index = _GetLen(_endIndex, 4, StringResolver.ResolveString(570568470));
+                    index = _IndexOf(_endIndex, 4, StringResolver.ResolveString(570568470));
 
                     //we get hit , if we know where our file headers ends i.e the "\r\n\r\n"
                     if (index != -1)
@@ -110,8 +110,8 @@ namespace ValmeRio.KFileUploadPlus
                         //startindex is at \n\r , so add 10
                         //get the content displ, action,name etc 
                         _startIndex = index + 10;
-                        int tempIndex = _GetLen(_startIndex, StringResolver.ResolveString(570568486));
-                        _endIndex = _GetLen(_startIndex, tempIndex - _startIndex, StringResolver.ResolveString(570568478));
+                        int tempIndex = _IndexOf(_startIndex, StringResolver.ResolveString(570568486));
+                        _endIndex = _IndexOf(_startIndex, tempIndex - _startIndex, StringResolver.ResolveString(570568478));
 
                         //IF FILE NAME IS THERE
                         if (_endIndex == -1)
@@ -123,9 +123,9 @@ namespace ValmeRio.KFileUploadPlus
                         {
                             kFile.FileName = _encoding.GetString(_GetChunkedBytes(_startIndex, _endIndex - _startIndex));
                         }
-                        _startIndex = _GetLen(_endIndex, StringResolver.ResolveString(570568511)) + 14;
+                        _startIndex = _IndexOf(_endIndex, StringResolver.ResolveString(570568511)) + 14;
                         //Content-Type:(1) (2)\ln(endindex)
-                        _endIndex = _GetLen(_startIndex, StringResolver.ResolveString(570568544));
+                        _endIndex = _IndexOf(_startIndex, StringResolver.ResolveString(570568544));
                         kFile.ContentType = _encoding.GetString(_GetChunkedBytes(_startIndex, _endIndex - _startIndex));
 
                         _startIndex = _endIndex + 4; // just skip the two \r\n chars
@@ -172,9 +172,9 @@ namespace ValmeRio.KFileUploadPlus
                     else
                     {
                         //this must for commmon stream;
-                       _startIndex = _GetLen(_boundindex, StringResolver.ResolveString(570568544)) + 4;
+                       _startIndex = _IndexOf(_boundindex, StringResolver.ResolveString(570568544)) + 4;
                         //this is the end bound of the commom stream
-                        _endIndex = _GetLen(_startIndex, _boundary) - 2;
+                        _endIndex = _IndexOf(_startIndex, _boundary) - 2;
 
                          kFile.SetContentString(_encoding.GetString(_GetChunkedBytes(_startIndex, _endIndex - _startIndex)));
 
@@ -186,7 +186,7 @@ namespace ValmeRio.KFileUploadPlus
                         break;
                     }
                     _kFNCol.Add(kFile);
-                    start = _GetLen(_endIndex, _boundary);
+                    start = _IndexOf(_endIndex, _boundary);
 
                     //top of the loop
                     if (_encoding.GetString(_GetChunkedBytes(start + unchecked(_boundary.Length), 2)) ==
@@ -320,7 +320,7 @@ namespace ValmeRio.KFileUploadPlus
 
         //commmon specialized routines
 
-        private int _GetLen(byte[] bArr, char _chr)
+        private int _IndexOf(byte[] bArr, char _chr)
         {
             int tempindex;
 
@@ -336,23 +336,23 @@ namespace ValmeRio.KFileUploadPlus
             return tempindex;
         }
 
-        private int _GetLen(int startIndex, string searchValue)
+        private int _IndexOf(int startIndex, string searchValue)
         {
-            return (_GetLen(startIndex, _StringToBuffer(searchValue)));
+            return (_IndexOf(startIndex, _StringToBuffer(searchValue)));
         }
 
-        private int _GetLen(int startIndex, int _length, string searchValue)
+        private int _IndexOf(int startIndex, int _length, string searchValue)
         {
-            return (_GetLen(startIndex, _length, _StringToBuffer(searchValue)));
+            return (_IndexOf(startIndex, _length, _StringToBuffer(searchValue)));
         }
 
 
-        private int _GetLen(int startIndex, byte[] searchValue)
+        private int _IndexOf(int startIndex, byte[] searchValue)
         {
-            return (_GetLen(startIndex, 0, searchValue));
+            return (_IndexOf(startIndex, 0, searchValue));
         }
 
-        private int _GetLen(int startIndex, int _length, byte[] searchValue)
+        private int _IndexOf(int startIndex, int _length, byte[] searchValue)
         {
             return (_IndexOf(_reqBytes, searchValue, startIndex, _length));
         }
