@@ -27,7 +27,7 @@ namespace ValmeRio.KFileUploadPlus
 
         //use 2 kb chunk of data to check with the req. stream
 
-        private int _chunkLength = (int) 2048;
+        private int _chunkLength = 2048;
 
         internal KUploadRequest(EntityBodyStream input, string absFileName, UploadModule modl, System.Text.Encoding enc)
         {
@@ -584,21 +584,21 @@ namespace ValmeRio.KFileUploadPlus
                                 endindex = endindex - 2;
                                 fileLength = fileLength + (endindex - _trueStartIndex);
 
-                                _stream.Write(_reqBytes, _trueStartIndex, (int)endindex - (int)_trueStartIndex);
+                                _stream.Write(_reqBytes, _trueStartIndex, endindex - _trueStartIndex);
                                 _stream.Flush();
                                 _trueStartIndex = 0;
 
                                 //get the residual bytes and move to 0 index end bytes to - 0
-                                Array.Copy(_reqBytes, endindex, _reqBytes, 0, (int)_bytesRead - (int)endindex);
+                                Array.Copy(_reqBytes, endindex, _reqBytes, 0, _bytesRead - endindex);
 
                                 _encoding.GetString(_reqBytes);
-                                _startIndex = (int)_bytesRead - (int)endindex;
+                                _startIndex = _bytesRead - endindex;
                                 Array.Clear(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
-                                _bytesRead = (int)_request.Read(_reqBytes, (int)_startIndex, (int)_chunkLength - (int)_startIndex);
+                                _bytesRead = _request.Read(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
                                 //get the new bytes from req.
-                                _bytesRead = _bytesRead + (int)_startIndex;
+                                _bytesRead = _bytesRead + _startIndex;
 
                                 _encoding.GetString(_reqBytes);
                                 _encoding.GetString(_reqBytes);
@@ -607,20 +607,20 @@ namespace ValmeRio.KFileUploadPlus
                             {
                                 fileLength = fileLength + (endindex - _trueStartIndex);
 
-                                _stream.Write(_reqBytes, _trueStartIndex, (int)endindex - (int)_trueStartIndex);
+                                _stream.Write(_reqBytes, _trueStartIndex, endindex - _trueStartIndex);
                                 _stream.Flush();
                                 _trueStartIndex = 0;
 
                                 //get the residual bytes and move to 0 index end bytes to - 0
                                 Array.Copy(_reqBytes, endindex, _reqBytes, 0, _bytesRead - endindex);
                                 _encoding.GetString(_reqBytes);
-                                _startIndex = _bytesRead - (int)endindex; 
+                                _startIndex = _bytesRead - endindex; 
                                 Array.Clear(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
-                                _bytesRead = (int)_request.Read(_reqBytes, (int)_startIndex, (int)_chunkLength - (int)_startIndex);
+                                _bytesRead = _request.Read(_reqBytes, _startIndex, _chunkLength - _startIndex);
 
                                 //get the new bytes from req.
-                                _bytesRead = _bytesRead + (int)_startIndex;
+                                _bytesRead = _bytesRead + _startIndex;
 
                                 _encoding.GetString(_reqBytes);
                                 _encoding.GetString(_reqBytes);
@@ -631,24 +631,24 @@ namespace ValmeRio.KFileUploadPlus
                 _encoding.GetString(_reqBytes);
                 fileLength = fileLength + (endindex - _trueStartIndex);
 
-                if (((int)(endindex - 2) - (int)_trueStartIndex) > 0)
+                if ((endindex - 2 - _trueStartIndex) > 0)
                 {
-                    _stream.Write(_reqBytes, _trueStartIndex, (int)(endindex - 2) - (int)_trueStartIndex);
+                    _stream.Write(_reqBytes, _trueStartIndex, endindex - 2 - _trueStartIndex);
                     _stream.Flush();
                 }
 
                 int tpLen;
                 if (_bytesRead != 0)
                 {
-                    tpLen = (int)(_bytesRead  - endindex);
+                    tpLen = _bytesRead - endindex;
                 }
                 else
                 {
-                    tpLen =  (int)endindex - (int)_trueStartIndex;
+                    tpLen = endindex - _trueStartIndex;
                     _trueStartIndex = 0;
                 }
 
-                _resBytes = new byte[tpLen - 0];
+                _resBytes = new byte[tpLen];
 
                 Array.Copy(_reqBytes, endindex, _resBytes, 0, tpLen);
 
@@ -661,7 +661,7 @@ namespace ValmeRio.KFileUploadPlus
                 {
 
                     _startIndex = tpLen;               
-                    _bytesRead = (int)_request.Read(_reqBytes, (int)_startIndex, (int)_chunkLength - (int)_startIndex);
+                    _bytesRead = _request.Read(_reqBytes, _startIndex, _chunkLength - _startIndex);
                     //get the new bytes from req.
                     _bytesRead = _bytesRead + tpLen;
                 }
