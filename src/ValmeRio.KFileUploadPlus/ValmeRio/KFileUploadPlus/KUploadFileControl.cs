@@ -178,8 +178,7 @@ namespace ValmeRio.KFileUploadPlus
         private string _retUniqueFileName(string fileName)
         {
             //this is being done to get unique filename.
-            int i = 0;
-            i = 1;
+            int i = 1;
             while (File.Exists(DefaultPath + StringResolver.ResolveString(570568643) + i + StringResolver.ResolveString(570566449) + fileName))
             {
                 i++;
@@ -231,7 +230,7 @@ namespace ValmeRio.KFileUploadPlus
         /// </summary>
         public void AutoSave()
         {
-            string err, sTemp = string.Empty;
+            string fileName, failLog = string.Empty;
 
             try
             {
@@ -250,9 +249,9 @@ namespace ValmeRio.KFileUploadPlus
 
                     rep.SourceLocation = KRequest.FileCollection[i].FileName;
 
-                    _fileName = err = rep.OriginalFileName;
+                    _fileName = fileName = rep.OriginalFileName;
 
-                    if (err == string.Empty || KRequest.FileCollection[i].ContentLength == 0)
+                    if (fileName == string.Empty || KRequest.FileCollection[i].ContentLength == 0)
                     {
                         continue;
                         //Skip this file ;
@@ -262,15 +261,15 @@ namespace ValmeRio.KFileUploadPlus
 
                     //if _overwrite == false then get unique file name , this logic generates yet another 
                     //file name , if as file is already there.
-                    if (!Overwrite && File.Exists(DefaultPath + StringResolver.ResolveString(570568643) + err))
+                    if (!Overwrite && File.Exists(DefaultPath + StringResolver.ResolveString(570568643) + fileName))
                     {
                         if (UniqueFileName)
                         {
                             //get server side file name ;
-                            rep.NewFileName = err = _retUniqueFileName(err);
+                            rep.NewFileName = fileName = _retUniqueFileName(fileName);
 
                             //get file dest loc
-                            rep.DestinationLocation = DefaultPath + StringResolver.ResolveString(570568643) + err;
+                            rep.DestinationLocation = DefaultPath + StringResolver.ResolveString(570568643) + fileName;
 
                             //get download link
                             if (_retKFPath() != null && _retKFPath() != string.Empty)
@@ -288,13 +287,13 @@ namespace ValmeRio.KFileUploadPlus
                             //write to fail log the file name. which could not be saved.
                             rep.Error = StringResolver.ResolveString(570565085);
 
-                            sTemp += StringResolver.ResolveString(570565094) + err + StringResolver.ResolveString(570564996) + KRequest.FileCollection[i].ContentLength +
-                                     StringResolver.ResolveString(570565042) + DefaultPath + StringResolver.ResolveString(570568643) + err + StringResolver.ResolveString(570564704);
+                            failLog += StringResolver.ResolveString(570565094) + fileName + StringResolver.ResolveString(570564996) + KRequest.FileCollection[i].ContentLength +
+                                       StringResolver.ResolveString(570565042) + DefaultPath + StringResolver.ResolveString(570568643) + fileName + StringResolver.ResolveString(570564704);
                         }
                     }
                     else
                     {
-                        rep.DestinationLocation = DefaultPath + StringResolver.ResolveString(570568643) + err;
+                        rep.DestinationLocation = DefaultPath + StringResolver.ResolveString(570568643) + fileName;
 
                         //get download link
                         if (_retKFPath() != null && _retKFPath() != string.Empty)

@@ -84,11 +84,11 @@ namespace ValmeRio.KFileUploadPlus
                     {
                         // here we start to udpate the stucture
                         Array.Copy(_reqBytes, start, _reqBytes, 0, _bytesRead - start);
-                        int iii = _bytesRead - start;
-                        Array.Clear(_reqBytes, iii, _chunkLength - iii);
-                        _bytesRead = _request.Read(_reqBytes, iii, _chunkLength - iii);
+                        int carried = _bytesRead - start;
+                        Array.Clear(_reqBytes, carried, _chunkLength - carried);
+                        _bytesRead = _request.Read(_reqBytes, carried, _chunkLength - carried);
 
-                        _bytesRead = _bytesRead + iii;
+                        _bytesRead = _bytesRead + carried;
                         start = 0;
                     }
 
