@@ -87,13 +87,9 @@ namespace ValmeRio.KFileUploadPlus
                 }
                 TimeSpan ts = DateTime.Now - oldTime;
 
-                double v1;
-
                 if (ts.TotalSeconds != 0 )
                 {     
-                    v1 = UploadedBytes / ts.TotalSeconds;
-                    
-                    fileTransferRatePerSec = v1;
+                    fileTransferRatePerSec = UploadedBytes / ts.TotalSeconds;
                 }
                 return fileTransferRatePerSec;
             }
@@ -199,12 +195,12 @@ namespace ValmeRio.KFileUploadPlus
         {
             get
             {
-                string v1 = StartTime;
+                string startTime = StartTime;
                 DateTime oTime;
 
                 try
                 {
-                    oTime = DateTime.Parse(v1);
+                    oTime = DateTime.Parse(startTime);
                 }
                 catch (Exception)
                 {
