@@ -740,8 +740,7 @@ internal sealed partial class LicenseSettings {
 internal sealed class MachineIdentifier {
     // Methods
     public static string GetMachineId() {
-        string machineId = string.Empty;
-        machineId = QueryPrimaryId();
+        string machineId = QueryPrimaryId();
         if (string.IsNullOrEmpty(machineId)) {
             machineId = QuerySecondaryId();
             if (string.IsNullOrEmpty(machineId)) {
