@@ -412,23 +412,23 @@ namespace ValmeRio.KFileUploadPlus
         private byte[] _CreateBytes(byte[] _data, byte[] add)
         {
             //create the buffer
-            byte[] murBytes = new byte[_data.Length + add.Length];
+            byte[] joinedBytes = new byte[_data.Length + add.Length];
             int ii;
             //fill up the rest
             for (ii = 0; ii < _data.Length; ii++)
             {
-                murBytes[ii] = _data[ii];
+                joinedBytes[ii] = _data[ii];
             }
             int jj = 0;
             int startAt = _data.Length;
             //append the added bytes after _data
             while (jj < add.Length)
             {
-                murBytes[startAt] = add[jj];
+                joinedBytes[startAt] = add[jj];
                 jj++;
                 startAt++;
             }
-            return murBytes;
+            return joinedBytes;
         }
 
         private byte[] _GetChunkedBytes(int startIndex, int length)
